@@ -435,11 +435,13 @@ public class Quests : MonoBehaviour
     {
         QuestPanels[_questpanelid].ready = false;
         QuestPanels[_questpanelid].active = false;
+        QuestPanels[_questpanelid].gathered = 0;
         QuestPanels[_questpanelid].count.gameObject.SetActive(false);
         QuestPanels[_questpanelid].description.gameObject.SetActive(false);
         rewardimgs[_questpanelid].gameObject.SetActive(false);
         QuestPanels[_questpanelid + 3].ready = false;
         QuestPanels[_questpanelid + 3].active = false;
+        QuestPanels[_questpanelid + 3].gathered = 0;
         QuestPanels[_questpanelid + 3].count.gameObject.SetActive(false);
         QuestPanels[_questpanelid + 3].description.gameObject.SetActive(false);
         rewardimgs[_questpanelid + 3].gameObject.SetActive(false);

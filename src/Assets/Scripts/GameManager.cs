@@ -335,6 +335,7 @@ public class GameManager : MonoBehaviour
             for (int i = 0; i < tilesToMerge.Count; i++)
             {
                 tilesToMerge[i].transform.GetChild(0).GetComponent<Draggable>().PlayMergeAnim();
+                if (tilesToMerge[i] != lastTile) tilesToMerge[i].ClearTile();
                 tilesToMerge[i].checkedThisTurn = false;
                 tilesToMerge[i].transform.GetChild(0).GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
             }
@@ -365,6 +366,7 @@ public class GameManager : MonoBehaviour
             for (int i = 0; i < mercTilesToMerge.Count; i++)
             {
                 mercTilesToMerge[i].transform.GetChild(0).GetComponent<Draggable>().PlayMergeAnim();
+                if (mercTilesToMerge[i] != lastMercTile) mercTilesToMerge[i].ClearTile();
                 mercTilesToMerge[i].checkedThisTurn = false;
                 mercTilesToMerge[i].transform.GetChild(0).GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
             }

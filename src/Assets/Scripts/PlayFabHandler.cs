@@ -867,7 +867,7 @@ public class PlayFabHandler : MonoBehaviour
                 PlayFabClientAPI.UpdateUserData(request: new UpdateUserDataRequest() { KeysToRemove = new List<string>() { trade_id } },
                         resultCallback: resultCallback =>
                         {
-                            Destroy(sendPanelContent.transform.GetChild(_tradesnum).gameObject);
+                            Destroy(tradePanelContent.transform.GetChild(_tradesnum - 1).gameObject);
 
                             if (Application.platform == RuntimePlatform.IPhonePlayer)
                             {
@@ -1177,7 +1177,7 @@ public class PlayFabHandler : MonoBehaviour
                 }
 
                 mtpart.signparts1++;
-                CollectionBox.Instance.FigureParts[1].parts1Amount = mtpart.signparts1;
+                CollectionBox.Instance.FigureParts[2].parts1Amount = mtpart.signparts1;
             }
 
             if (result.Inventory[i].ItemId == "sign_part_2")
@@ -1188,7 +1188,7 @@ public class PlayFabHandler : MonoBehaviour
                 }
 
                 mtpart.signparts2++;
-                CollectionBox.Instance.FigureParts[1].parts2Amount = mtpart.signparts2;
+                CollectionBox.Instance.FigureParts[2].parts2Amount = mtpart.signparts2;
             }
 
             if (result.Inventory[i].ItemId == "sign_part_3")
@@ -1199,7 +1199,7 @@ public class PlayFabHandler : MonoBehaviour
                 }
 
                 mtpart.signparts3++;
-                CollectionBox.Instance.FigureParts[1].parts3Amount = mtpart.signparts3;
+                CollectionBox.Instance.FigureParts[2].parts3Amount = mtpart.signparts3;
             }
 
             if (result.Inventory[i].ItemId == "tea_part_1")
@@ -1210,7 +1210,7 @@ public class PlayFabHandler : MonoBehaviour
                 }
 
                 mtpart.teaparts1++;
-                CollectionBox.Instance.FigureParts[2].parts1Amount = mtpart.teaparts1;
+                CollectionBox.Instance.FigureParts[1].parts1Amount = mtpart.teaparts1;
             }
 
             if (result.Inventory[i].ItemId == "tea_part_2")
@@ -1221,7 +1221,7 @@ public class PlayFabHandler : MonoBehaviour
                 }
 
                 mtpart.teaparts2++;
-                CollectionBox.Instance.FigureParts[2].parts2Amount = mtpart.teaparts2;
+                CollectionBox.Instance.FigureParts[1].parts2Amount = mtpart.teaparts2;
             }
 
             if (result.Inventory[i].ItemId == "tea_part_3")
@@ -1232,7 +1232,7 @@ public class PlayFabHandler : MonoBehaviour
                 }
 
                 mtpart.teaparts3++;
-                CollectionBox.Instance.FigureParts[2].parts3Amount = mtpart.teaparts3;
+                CollectionBox.Instance.FigureParts[1].parts3Amount = mtpart.teaparts3;
             }
 
             if (result.Inventory[i].ItemId == "mouse_part_1")
@@ -1276,7 +1276,7 @@ public class PlayFabHandler : MonoBehaviour
                 }
 
                 mtpart.dogparts1++;
-                CollectionBox.Instance.FigureParts[4].parts1Amount = mtpart.dogparts1;
+                CollectionBox.Instance.FigureParts[5].parts1Amount = mtpart.dogparts1;
             }
 
             if (result.Inventory[i].ItemId == "dog_part_2")
@@ -1287,7 +1287,7 @@ public class PlayFabHandler : MonoBehaviour
                 }
 
                 mtpart.dogparts2++;
-                CollectionBox.Instance.FigureParts[4].parts2Amount = mtpart.dogparts2;
+                CollectionBox.Instance.FigureParts[5].parts2Amount = mtpart.dogparts2;
             }
 
             if (result.Inventory[i].ItemId == "dog_part_3")
@@ -1298,7 +1298,7 @@ public class PlayFabHandler : MonoBehaviour
                 }
 
                 mtpart.dogparts3++;
-                CollectionBox.Instance.FigureParts[4].parts3Amount = mtpart.dogparts3;
+                CollectionBox.Instance.FigureParts[5].parts3Amount = mtpart.dogparts3;
             }
 
             if (result.Inventory[i].ItemId == "turtle_part_1")
@@ -1309,7 +1309,7 @@ public class PlayFabHandler : MonoBehaviour
                 }
 
                 mtpart.turtleparts1++;
-                CollectionBox.Instance.FigureParts[5].parts1Amount = mtpart.turtleparts1;
+                CollectionBox.Instance.FigureParts[4].parts1Amount = mtpart.turtleparts1;
             }
 
             if (result.Inventory[i].ItemId == "turtle_part_2")
@@ -1320,7 +1320,7 @@ public class PlayFabHandler : MonoBehaviour
                 }
 
                 mtpart.turtleparts2++;
-                CollectionBox.Instance.FigureParts[5].parts2Amount = mtpart.turtleparts2;
+                CollectionBox.Instance.FigureParts[4].parts2Amount = mtpart.turtleparts2;
             }
 
             if (result.Inventory[i].ItemId == "turtle_part_3")
@@ -1331,7 +1331,7 @@ public class PlayFabHandler : MonoBehaviour
                 }
 
                 mtpart.turtleparts3++;
-                CollectionBox.Instance.FigureParts[5].parts3Amount = mtpart.turtleparts3;
+                CollectionBox.Instance.FigureParts[4].parts3Amount = mtpart.turtleparts3;
             }
 
             if (result.Inventory[i].ItemId == "walrus_part_1")
@@ -1603,4 +1603,21 @@ public class PlayFabHandler : MonoBehaviour
 
         Debug.LogError(String.Format("Playfab ran into a snag: {0}\n {1}\n {2}\n", httpCode, error, details));
     }
+}
+
+// Part counts while the inventory is read
+public struct TempPart
+{
+    public int scrollparts1, scrollparts2, scrollparts3;
+    public int signparts1, signparts2, signparts3;
+    public int teaparts1, teaparts2, teaparts3;
+    public int mouseparts1, mouseparts2, mouseparts3;
+    public int dogparts1, dogparts2, dogparts3;
+    public int turtleparts1, turtleparts2, turtleparts3;
+    public int walrusparts1, walrusparts2, walrusparts3;
+    public int rabbitparts1, rabbitparts2, rabbitparts3;
+    public int spiderparts1, spiderparts2, spiderparts3;
+    public int twinsparts1, twinsparts2, twinsparts3;
+    public int castleparts1, castleparts2, castleparts3;
+    public int hatterparts1, hatterparts2, hatterparts3;
 }

@@ -71,3 +71,26 @@ public class DataManager
         SpawnFigure.Instance.prevFigures = s_otherData.s_prevFigures;
     }
 }
+
+[System.Serializable]
+public class OtherData
+{
+    public int s_turn;
+    public string s_spawnFigure;
+    public List<string> s_prevFigures;
+}
+
+[System.Serializable]
+public class HolderData
+{
+    public bool s_isOccupied;
+    public string s_holderTileFigure;
+}
+
+[System.Serializable]
+public class SerializableTile
+{
+    public bool s_isOccupied;
+    public string s_tileFigureName;
+    public bool s_isCitizen;
+}

@@ -109,3 +109,24 @@ public class PerInstallDataManager
         }
     }
 }
+
+[System.Serializable]
+public class PerInstallData
+{
+    // SaveData copies the flag only while it is true
+    public bool s_firsttime = true;
+    public int s_tutorialStage;
+    public int s_leftSlotBought;
+    public int s_rightSlotBought;
+    public DateTime s_CloseTime;
+    public TimeSpan s_questTime;
+    public TimeSpan s_adTime;
+    public TimeSpan s_holderTime;
+}
+
+[System.Serializable]
+public class QuestData
+{
+    public int[] s_QuestID;
+    public int[] s_Gathered;
+}

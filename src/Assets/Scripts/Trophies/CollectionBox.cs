@@ -295,7 +295,7 @@ public class CollectionBox : MonoBehaviour
     {
         Quests.Instance.UpdateQuests(7);
         Quests.Instance.UpdateQuests(8);
-        SpawnFigure.Instance.CreateNext("hatter", 1);
+        SpawnFigure.Instance.CreateNext("madhatter", 1);
         FigureParts[11].parts1Amount--;
         FigureParts[11].parts2Amount--;
         FigureParts[11].parts3Amount--;
