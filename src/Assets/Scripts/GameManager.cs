@@ -714,7 +714,7 @@ public class GameManager : MonoBehaviour
             TutorialController.Instance.AddToTutStage();
             TutorialController.Instance.TutorialUpdate();
         }
-        GridApplyStyle("scroll", lastMercTile.m_figure);
+        GridApplyStyle("rose", lastMercTile.m_figure);
         lastMercTile.tileFigureName = lastMercTile.m_figure.GetComponent<Image>().sprite.name;
         lastMercTile.isOccupied = true;
         lastMercTile.TileHighlightTaken();
