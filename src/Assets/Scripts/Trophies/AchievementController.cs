@@ -60,6 +60,7 @@ public class AchievementController : MonoBehaviour
     public void ReEnableCheck()
     {
         check.SetActive(true);
+        share = true;
     }
 
     public bool GetShare()
