@@ -1,6 +1,6 @@
 // Stand-in for the Appodeal ads SDK for Unity: there is no ad network here, so an initialized ad type is always loaded and a
-// rewarded video "plays" at once, rewarding its listener (1, "reward"). A plain stand-in: it keeps the initialized types, the
-// listener and a count of ads shown; it shows nothing, fetches nothing and has no cooldowns or frequency caps.
+// rewarded video "plays" at once, rewarding its listener (1, "reward"). A plain stand-in: it keeps the initialized types and the
+// listener; it shows nothing, fetches nothing and has no cooldowns or frequency caps.
 namespace AppodealAds.Unity.Common
 {
     public interface IRewardedVideoAdListener
@@ -19,8 +19,6 @@ namespace AppodealAds.Unity.Api
 
         private static int initialized;
         private static IRewardedVideoAdListener rewardedListener;
-
-        public static int ShownCount { get; private set; }
 
         public static void initialize(string appKey, int adTypes)
         {
@@ -43,7 +41,6 @@ namespace AppodealAds.Unity.Api
             {
                 return false;
             }
-            ShownCount++;
             if ((adTypes & REWARDED_VIDEO) != 0)
             {
                 rewardedListener?.onRewardedVideoFinished(1, "reward");
@@ -55,7 +52,6 @@ namespace AppodealAds.Unity.Api
         {
             initialized = 0;
             rewardedListener = null;
-            ShownCount = 0;
         }
     }
 }

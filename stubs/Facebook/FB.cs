@@ -37,14 +37,13 @@ namespace Facebook.Unity
 
     public class ShareResult
     {
-        public string PostId;
         public string Error;
     }
 
     public static class FB
     {
         private static readonly Dictionary<string, string> tokens = new Dictionary<string, string>();
-        private static int tokenCount, postCount;
+        private static int tokenCount;
 
         public static bool IsLoggedIn { get; private set; }
 
@@ -79,7 +78,7 @@ namespace Facebook.Unity
 
         public static void ShareLink(Uri contentURL, string contentTitle, string contentDescription, Uri photoURL, FacebookDelegate<ShareResult> callback)
         {
-            callback?.Invoke(new ShareResult { PostId = "post-" + (++postCount) + " " + contentURL });
+            callback?.Invoke(new ShareResult());
         }
 
         internal static string UserIdOfToken(string token)
@@ -90,7 +89,7 @@ namespace Facebook.Unity
         public static void Reset()
         {
             tokens.Clear();
-            tokenCount = postCount = 0;
+            tokenCount = 0;
             IsLoggedIn = false;
             AccessToken.CurrentAccessToken = null;
         }

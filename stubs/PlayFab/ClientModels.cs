@@ -1,6 +1,6 @@
 // Stand-in for the PlayFab client SDK's request and result models: the game's server is not here, so these are plain data
-// carriers for the in-memory server (Server.cs). They keep only the members the game reads or sets and those the server
-// fills in; they do no validation and no serialization.
+// carriers for the in-memory server (Server.cs). They keep only the members the game reads or sets; they do no validation
+// and no serialization.
 using System;
 using System.Collections.Generic;
 
@@ -37,8 +37,6 @@ namespace PlayFab.ClientModels
     public class LoginResult
     {
         public string PlayFabId;
-        public bool NewlyCreated;
-        public string SessionTicket;
     }
 
     public class LinkCustomIDRequest
@@ -132,7 +130,6 @@ namespace PlayFab.ClientModels
     {
         public string FriendPlayFabId;
         public string TitleDisplayName;
-        public string Username;
     }
 
     public class StatisticUpdate
@@ -181,7 +178,6 @@ namespace PlayFab.ClientModels
     public class UserDataRecord
     {
         public string Value;
-        public DateTime LastUpdated;
     }
 
     public class UpdateUserDataRequest
@@ -205,19 +201,14 @@ namespace PlayFab.ClientModels
 
     public class TitleNewsItem
     {
-        public string NewsId;
         public string Title;
         public string Body;
-        public DateTime Timestamp;
     }
 
     public class ItemInstance
     {
         public string ItemId;
         public string ItemInstanceId;
-        public string CatalogVersion;
-        public string DisplayName;
-        public DateTime PurchaseDate;
     }
 
     public class GetUserInventoryRequest
@@ -238,9 +229,6 @@ namespace PlayFab.ClientModels
 
     public class ModifyUserVirtualCurrencyResult
     {
-        public string PlayFabId;
-        public string VirtualCurrency;
-        public int BalanceChange;
         public int Balance;
     }
 
@@ -256,7 +244,6 @@ namespace PlayFab.ClientModels
     public class CatalogItem
     {
         public string ItemId;
-        public string DisplayName;
         public Dictionary<string, int> VirtualCurrencyPrices;
     }
 
@@ -274,11 +261,7 @@ namespace PlayFab.ClientModels
 
     public enum TradeStatus
     {
-        Invalid,
-        Opening,
         Open,
-        Accepting,
-        Accepted,
         Filled,
         Cancelled
     }
@@ -287,16 +270,10 @@ namespace PlayFab.ClientModels
     {
         public string TradeId;
         public string OfferingPlayerId;
-        public List<string> OfferedInventoryInstanceIds;
         public List<string> OfferedCatalogItemIds;
-        public List<string> RequestedCatalogItemIds;
         public List<string> AllowedPlayerIds;
-        public List<string> AcceptedPlayerIds;
         public TradeStatus Status;
         public DateTime? OpenedAt;
-        public DateTime? FilledAt;
-        public DateTime? CancelledAt;
-        public List<string> AcceptedInventoryInstanceIds;
     }
 
     public class OpenTradeRequest
@@ -326,7 +303,6 @@ namespace PlayFab.ClientModels
     {
         public string OfferingPlayerId;
         public string TradeId;
-        public List<string> AcceptGivenItemInstanceIds;
     }
 
     public class AcceptTradeResponse
@@ -352,7 +328,6 @@ namespace PlayFab.ClientModels
     public class GetPlayerTradesResponse
     {
         public List<TradeInfo> OpenedTrades;
-        public List<TradeInfo> AcceptedTrades;
     }
 
     public class ExecuteCloudScriptRequest
@@ -363,7 +338,5 @@ namespace PlayFab.ClientModels
 
     public class ExecuteCloudScriptResult
     {
-        public string FunctionName;
-        public object FunctionResult;
     }
 }

@@ -12,7 +12,6 @@ namespace PlayFab
 {
     public enum PlayFabErrorCode
     {
-        Unknown,
         InvalidParams,
         NotAuthenticated,
         AccountNotFound,
@@ -198,7 +197,7 @@ namespace PlayFab
             Call(request, r => new GetUserDataResult
             {
                 Data = (string.IsNullOrEmpty(r.PlayFabId) ? Server.Current : Server.Find(r.PlayFabId)).Data.Where(d => r.Keys == null || r.Keys.Contains(d.Key))
-                    .ToDictionary(d => d.Key, d => new UserDataRecord { Value = d.Value.Value, LastUpdated = d.Value.LastUpdated })
+                    .ToDictionary(d => d.Key, d => new UserDataRecord { Value = d.Value.Value })
             }, resultCallback, errorCallback);
         }
 
@@ -220,7 +219,7 @@ namespace PlayFab
         {
             Call(request, r => new GetTitleNewsResult
             {
-                News = Server.News.Select(n => new TitleNewsItem { NewsId = n.NewsId, Title = n.Title, Body = n.Body, Timestamp = n.Timestamp }).ToList()
+                News = Server.News.Select(n => new TitleNewsItem { Title = n.Title, Body = n.Body }).ToList()
             }, resultCallback, errorCallback);
         }
 
@@ -228,7 +227,7 @@ namespace PlayFab
         {
             Call(request, r => new GetCatalogItemsResult
             {
-                Catalog = Server.Catalog.Select(c => new CatalogItem { ItemId = c.ItemId, DisplayName = c.DisplayName, VirtualCurrencyPrices = new Dictionary<string, int>(c.VirtualCurrencyPrices) }).ToList()
+                Catalog = Server.Catalog.Select(c => new CatalogItem { ItemId = c.ItemId, VirtualCurrencyPrices = new Dictionary<string, int>(c.VirtualCurrencyPrices) }).ToList()
             }, resultCallback, errorCallback);
         }
 
@@ -245,9 +244,6 @@ namespace PlayFab
         {
             Call(request, r => new ModifyUserVirtualCurrencyResult
             {
-                PlayFabId = Server.Current.Id,
-                VirtualCurrency = r.VirtualCurrency,
-                BalanceChange = -r.Amount,
                 Balance = Server.AddCurrency(Server.Current, r.VirtualCurrency, r.Amount < 0 ? throw Server.Fail(PlayFabErrorCode.InvalidParams, "Amount is negative") : -r.Amount)
             }, resultCallback, errorCallback);
         }
@@ -292,7 +288,7 @@ namespace PlayFab
                     throw Server.Fail(PlayFabErrorCode.InvalidParams, "a trade must offer something");
                 }
                 Server.Current.Items.RemoveAll(held.Contains);
-                return new OpenTradeResponse { Trade = Server.Copy(Server.OpenTrade(r.AllowedPlayerIds, held, r.RequestedCatalogItemIds)) };
+                return new OpenTradeResponse { Trade = Server.Copy(Server.OpenTrade(r.AllowedPlayerIds, held)) };
             }, resultCallback, errorCallback);
         }
 
@@ -301,7 +297,7 @@ namespace PlayFab
             Call(request, r => new GetTradeStatusResponse { Trade = Server.Copy(Server.FindTrade(r.OfferingPlayerId, r.TradeId, false).Info) }, resultCallback, errorCallback);
         }
 
-        // The accepter gets new instances of the offered items and pays, from AcceptGivenItemInstanceIds, the requested ones.
+        // The accepter gets new instances of the offered items.
         public static void AcceptTrade(AcceptTradeRequest request, Action<AcceptTradeResponse> resultCallback, Action<PlayFabError> errorCallback)
         {
             Call(request, r =>
@@ -312,22 +308,9 @@ namespace PlayFab
                 {
                     throw Server.Fail(PlayFabErrorCode.TradeNotAllowed, "this player may not accept trade " + r.TradeId);
                 }
-                var given = Server.Current.Items.Where(i => r.AcceptGivenItemInstanceIds != null && r.AcceptGivenItemInstanceIds.Contains(i.ItemInstanceId)).ToList();
-                var paid = new List<ItemInstance>();
-                foreach (string wanted in info.RequestedCatalogItemIds)
-                {
-                    paid.Add(given.FirstOrDefault(i => i.ItemId == wanted && !paid.Contains(i))
-                        ?? throw Server.Fail(PlayFabErrorCode.ItemInstanceNotFound, "no given item instance of " + wanted));
-                }
-                Account offerer = Server.Find(info.OfferingPlayerId);
-                Server.Current.Items.RemoveAll(paid.Contains);
-                paid.ForEach(i => Server.Grant(offerer, i.ItemId));
                 trade.Held.ForEach(i => Server.Grant(Server.Current, i.ItemId));
                 trade.Held.Clear();
                 info.Status = TradeStatus.Filled;
-                info.FilledAt = DateTime.UtcNow;
-                info.AcceptedPlayerIds.Add(Server.Current.Id);
-                info.AcceptedInventoryInstanceIds = paid.Select(i => i.ItemInstanceId).ToList();
                 return new AcceptTradeResponse { Trade = Server.Copy(info) };
             }, resultCallback, errorCallback);
         }
@@ -340,7 +323,6 @@ namespace PlayFab
                 Server.Current.Items.AddRange(trade.Held);
                 trade.Held.Clear();
                 trade.Info.Status = TradeStatus.Cancelled;
-                trade.Info.CancelledAt = DateTime.UtcNow;
                 return new CancelTradeResponse { Trade = Server.Copy(trade.Info) };
             }, resultCallback, errorCallback);
         }
@@ -351,25 +333,28 @@ namespace PlayFab
             Call(request, r => new GetPlayerTradesResponse
             {
                 OpenedTrades = Server.Trades.Where(t => t.Info.OfferingPlayerId == Server.Current.Id && (r.StatusFilter == null || t.Info.Status == r.StatusFilter))
-                    .Select(t => Server.Copy(t.Info)).ToList(),
-                AcceptedTrades = Server.Trades.Where(t => t.Info.AcceptedPlayerIds.Contains(Server.Current.Id)).Select(t => Server.Copy(t.Info)).ToList()
+                    .Select(t => Server.Copy(t.Info)).ToList()
             }, resultCallback, errorCallback);
         }
 
         public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback,
             object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, r => new ExecuteCloudScriptResult { FunctionName = r.FunctionName, FunctionResult = CloudScript(r.FunctionName, r.FunctionParameter) },
-                resultCallback, errorCallback);
+            Call(request, r =>
+            {
+                CloudScript(r.FunctionName, r.FunctionParameter);
+                return new ExecuteCloudScriptResult();
+            }, resultCallback, errorCallback);
         }
 
-        // The title's two scripts: AddBalloons (an int added to BA; the new balance) and SentItem ({ tradeid, targetid }: the
+        // The title's two scripts: AddBalloons (an int added to BA) and SentItem ({ tradeid, targetid }: the
         // target's user data gets key tradeid = the sender's PlayFabId).
-        private static object CloudScript(string name, object parameter)
+        private static void CloudScript(string name, object parameter)
         {
             if (name == "AddBalloons")
             {
-                return Server.AddCurrency(Server.Current, "BA", parameter is int amount ? amount : throw Server.Fail(PlayFabErrorCode.InvalidParams, "AddBalloons needs an int"));
+                Server.AddCurrency(Server.Current, "BA", parameter is int amount ? amount : throw Server.Fail(PlayFabErrorCode.InvalidParams, "AddBalloons needs an int"));
+                return;
             }
             if (name == "SentItem")
             {
@@ -379,7 +364,7 @@ namespace PlayFab
                     throw Server.Fail(PlayFabErrorCode.InvalidParams, "SentItem needs tradeid and targetid");
                 }
                 Server.SetUserData(Server.Find(targetId), Server.Required(tradeId, "tradeid"), Server.Current.Id);
-                return null;
+                return;
             }
             throw Server.Fail(PlayFabErrorCode.CloudScriptNotFound, "no cloud script named " + name);
         }

@@ -49,8 +49,8 @@ namespace PlayFab
         public static readonly List<string> Parts = new[] { "scroll", "tea", "sign", "mouse", "turtle", "dog", "walrus", "rabbit",
             "spider", "twins", "castle", "hatter" }.SelectMany(f => new[] { f + "_part_1", f + "_part_2", f + "_part_3" }).ToList();
         public static readonly List<CatalogItem> Catalog = Parts
-            .Select(p => Item(p, char.ToUpperInvariant(p[0]) + p.Substring(1).Replace('_', ' '), null, 0))
-            .Append(Item("Chest1", "Chest", "CT", 0)).Append(Item("PrizeWheel1", "Prize wheel", "ST", 1)).ToList();
+            .Select(p => Item(p, null, 0))
+            .Append(Item("Chest1", "CT", 0)).Append(Item("PrizeWheel1", "ST", 1)).ToList();
 
         public static Account Current;
         public static readonly List<Account> Accounts = new List<Account>();
@@ -59,16 +59,16 @@ namespace PlayFab
         public static readonly List<Trade> Trades = new List<Trade>();
         public static Random Random = new Random();
         public static int? Seed;
-        private static long accounts, instances, trades, news, tickets;
+        private static long accounts, instances, trades;
 
-        private static CatalogItem Item(string id, string name, string currency, int price)
+        private static CatalogItem Item(string id, string currency, int price)
         {
             var prices = new Dictionary<string, int>();
             if (currency != null)
             {
                 prices[currency] = price;
             }
-            return new CatalogItem { ItemId = id, DisplayName = name, VirtualCurrencyPrices = prices };
+            return new CatalogItem { ItemId = id, VirtualCurrencyPrices = prices };
         }
 
         public static void Reset()
@@ -78,7 +78,7 @@ namespace PlayFab
             Links.Clear();
             News.Clear();
             Trades.Clear();
-            accounts = instances = trades = news = tickets = 0;
+            accounts = instances = trades = 0;
             Random = Seed.HasValue ? new Random(Seed.Value) : new Random();
         }
 
@@ -112,7 +112,7 @@ namespace PlayFab
                 Links[key] = account;
             }
             Current = account;
-            return new LoginResult { PlayFabId = account.Id, NewlyCreated = created, SessionTicket = account.Id + "-" + (++tickets).ToString("X8") };
+            return new LoginResult { PlayFabId = account.Id };
         }
 
         public static string FacebookUser(string accessToken)
@@ -162,21 +162,14 @@ namespace PlayFab
 
         public static ItemInstance Grant(Account account, string itemId)
         {
-            var instance = new ItemInstance
-            {
-                ItemId = itemId,
-                ItemInstanceId = (++instances).ToString("X16"),
-                CatalogVersion = "main",
-                DisplayName = Catalog.First(c => c.ItemId == itemId).DisplayName,
-                PurchaseDate = DateTime.UtcNow
-            };
+            var instance = new ItemInstance { ItemId = itemId, ItemInstanceId = (++instances).ToString("X16") };
             account.Items.Add(instance);
             return instance;
         }
 
         public static ItemInstance Copy(ItemInstance i)
         {
-            return new ItemInstance { ItemId = i.ItemId, ItemInstanceId = i.ItemInstanceId, CatalogVersion = i.CatalogVersion, DisplayName = i.DisplayName, PurchaseDate = i.PurchaseDate };
+            return new ItemInstance { ItemId = i.ItemId, ItemInstanceId = i.ItemInstanceId };
         }
 
         public static void SetUserData(Account account, string key, string value)
@@ -187,23 +180,21 @@ namespace PlayFab
             }
             else
             {
-                account.Data[key] = new UserDataRecord { Value = value, LastUpdated = DateTime.UtcNow };
+                account.Data[key] = new UserDataRecord { Value = value };
             }
         }
 
         public static void PublishNews(string title, string body)
         {
-            News.Insert(0, new TitleNewsItem { NewsId = (++news).ToString(), Title = title, Body = body, Timestamp = DateTime.UtcNow });
+            News.Insert(0, new TitleNewsItem { Title = title, Body = body });
         }
 
-        public static TradeInfo OpenTrade(List<string> allowed, List<ItemInstance> held, List<string> requested)
+        public static TradeInfo OpenTrade(List<string> allowed, List<ItemInstance> held)
         {
             var info = new TradeInfo
             {
                 TradeId = (++trades).ToString("X16"), OfferingPlayerId = Current.Id, Status = TradeStatus.Open, OpenedAt = DateTime.UtcNow,
-                OfferedInventoryInstanceIds = held.Select(i => i.ItemInstanceId).ToList(), OfferedCatalogItemIds = held.Select(i => i.ItemId).ToList(),
-                RequestedCatalogItemIds = requested?.ToList() ?? new List<string>(), AllowedPlayerIds = allowed?.ToList() ?? new List<string>(),
-                AcceptedPlayerIds = new List<string>(), AcceptedInventoryInstanceIds = new List<string>()
+                OfferedCatalogItemIds = held.Select(i => i.ItemId).ToList(), AllowedPlayerIds = allowed?.ToList() ?? new List<string>()
             };
             Trades.Add(new Trade { Info = info, Held = held });
             return info;
@@ -224,11 +215,8 @@ namespace PlayFab
         {
             return new TradeInfo
             {
-                TradeId = t.TradeId, OfferingPlayerId = t.OfferingPlayerId, Status = t.Status, OpenedAt = t.OpenedAt, FilledAt = t.FilledAt,
-                CancelledAt = t.CancelledAt, OfferedInventoryInstanceIds = t.OfferedInventoryInstanceIds.ToList(),
-                OfferedCatalogItemIds = t.OfferedCatalogItemIds.ToList(), RequestedCatalogItemIds = t.RequestedCatalogItemIds.ToList(),
-                AllowedPlayerIds = t.AllowedPlayerIds.ToList(), AcceptedPlayerIds = t.AcceptedPlayerIds.ToList(),
-                AcceptedInventoryInstanceIds = t.AcceptedInventoryInstanceIds.ToList()
+                TradeId = t.TradeId, OfferingPlayerId = t.OfferingPlayerId, Status = t.Status, OpenedAt = t.OpenedAt,
+                OfferedCatalogItemIds = t.OfferedCatalogItemIds.ToList(), AllowedPlayerIds = t.AllowedPlayerIds.ToList()
             };
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop (the engine is not here): scenes built in code, Awake/Start/FixedUpdate/Update found by
-// name, coroutines, Invoke, the trigger and grid layout passes, engine time and the console log. A frame is one Step called by
+// name, coroutines, InvokeRepeating, the trigger and grid layout passes, engine time and the console log. A frame is one Step called by
 // the host; there is no real clock, no rendering and no late or end-of-frame messages.
 using System;
 using System.Collections;
@@ -81,7 +81,6 @@ namespace UnityEngine
                 }
                 else if (i.owner.gameObject.activeInHierarchy && Time.time + Slack >= i.due)
                 {
-                    i.done = i.rate < 0f;
                     i.due += i.rate;
                     MethodInfo m = Find(i.owner.GetType(), i.method, 0);
                     if (m == null)
@@ -101,7 +100,7 @@ namespace UnityEngine
                     c.done = true;
                 }
                 else if (!c.done && c.owner.gameObject.activeInHierarchy && Time.frameCount > c.frame
-                    && Time.time + Slack >= c.resumeAt && (c.waitFor is null || c.waitFor.done))
+                    && Time.time + Slack >= c.resumeAt)
                 {
                     c.Advance();
                 }
@@ -285,33 +284,9 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in Engine.coroutines)
-            {
-                if (ReferenceEquals(c.owner, this))
-                {
-                    c.done = true;
-                }
-            }
-        }
-
-        public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1f);
-
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Engine.invokes.Add(new Invocation { owner = this, method = methodName, due = Time.time + time, rate = repeatRate });
-        }
-
-        public void CancelInvoke()
-        {
-            foreach (Invocation i in Engine.invokes)
-            {
-                if (ReferenceEquals(i.owner, this))
-                {
-                    i.done = true;
-                }
-            }
         }
     }
 
@@ -329,66 +304,35 @@ namespace UnityEngine
         }
     }
 
+    // A coroutine waits for WaitForSeconds, or for the next frame on anything else it yields
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        readonly IEnumerator routine;
         internal float resumeAt;
         internal int frame;
-        internal Coroutine waitFor;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            stack.Push(routine);
+            this.routine = routine;
         }
 
         internal void Advance()
         {
-            waitFor = null;
-            resumeAt = 0f;
-            while (!done)
+            try
             {
-                if (owner.destroyed)
-                {
-                    done = true;
-                    return;
-                }
-                IEnumerator top = stack.Peek();
-                bool more;
-                try
-                {
-                    more = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    done = true;
-                    return;
-                }
-                if (!more)
-                {
-                    stack.Pop();
-                    done |= stack.Count == 0;
-                    continue;
-                }
-                if (top.Current is IEnumerator inner)
-                {
-                    stack.Push(inner);
-                    continue;
-                }
-                frame = Time.frameCount;
-                if (top.Current is WaitForSeconds wait)
-                {
-                    resumeAt = Time.time + wait.seconds;
-                }
-                else if (top.Current is Coroutine other)
-                {
-                    waitFor = other;
-                }
+                done = !routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                done = true;
                 return;
             }
+            frame = Time.frameCount;
+            resumeAt = routine.Current is WaitForSeconds wait ? Time.time + wait.seconds : 0f;
         }
     }
 
@@ -398,16 +342,12 @@ namespace UnityEngine
 
         public static float time { get; internal set; }
 
-        public static float fixedDeltaTime => deltaTime;
-
         public static int frameCount { get; internal set; }
     }
 
     public static class Debug
     {
         public static void Log(object message) => Console.Out.WriteLine(message);
-
-        public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + message);
 
         public static void LogError(object message) => Console.Out.WriteLine("Error: " + message);
 

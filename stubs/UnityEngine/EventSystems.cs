@@ -20,19 +20,6 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData
     {
-        public Vector2 position;
-
-        public PointerEventData()
-        {
-        }
-
-        public PointerEventData(EventSystem eventSystem)
-        {
-        }
-    }
-
-    public class EventSystem : Behaviour
-    {
     }
 }
 

@@ -37,11 +37,7 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) => o is not null && !o.destroyed;
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
-
-        public static Object Instantiate(Object original) => Clone(original, null);
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original);
 
         public static void Destroy(Object obj)
         {
@@ -59,55 +55,17 @@ namespace UnityEngine
                 c.go.comps.Remove(c);
                 c.destroyed = true;
             }
-            else
-            {
-                obj.destroyed = true;
-            }
             Engine.Prune();
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            T[] all = FindObjectsOfType<T>();
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var found = new List<T>();
-            foreach (GameObject go in Engine.objects)
-            {
-                if (go.activeInHierarchy)
-                {
-                    if (go is T g)
-                    {
-                        found.Add(g);
-                    }
-                    foreach (Component c in go.comps)
-                    {
-                        if (c is T t)
-                        {
-                            found.Add(t);
-                        }
-                    }
-                }
-            }
-            return found.ToArray();
-        }
-
-        static Object Clone(Object original, Transform parent)
+        // A GameObject, or a Component's GameObject, cloned with its hierarchy
+        static Object Clone(Object original)
         {
             if (original == null)
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
-            GameObject source = original as GameObject ?? (original as Component)?.go;
-            if (source is null)
-            {
-                var copy = (Object)original.MemberwiseClone();
-                copy.destroyed = false;
-                return copy;
-            }
+            GameObject source = original as GameObject ?? ((Component)original).go;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject root = CopyTree(source, null, map);
             foreach (KeyValuePair<object, object> pair in map)
@@ -123,15 +81,8 @@ namespace UnityEngine
                     }
                 }
             }
-            if (parent is null)
-            {
-                root.transform.localPos = source.transform.position;
-                root.transform.localZ = source.transform.WorldZ;
-            }
-            else
-            {
-                root.transform.Attach(parent);
-            }
+            root.transform.localPos = source.transform.position;
+            root.transform.localZ = source.transform.WorldZ;
             Engine.AwakeTree(root);
             return (Object)map[original];
         }
@@ -178,14 +129,6 @@ namespace UnityEngine
             {
                 return mapped;
             }
-            if (value is UI.Button.ButtonClickedEvent e)
-            {
-                return e.Copy(map);
-            }
-            if (value is RectOffset r)
-            {
-                return new RectOffset(r.left, r.right, r.top, r.bottom);
-            }
             if (value is Array a && a.Rank == 1)
             {
                 Array copy = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
@@ -204,15 +147,6 @@ namespace UnityEngine
                     list.Add(Remap(item, map));
                 }
                 return list;
-            }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
-            {
-                var dict = (IDictionary)Activator.CreateInstance(type);
-                foreach (DictionaryEntry entry in (IDictionary)value)
-                {
-                    dict[entry.Key] = Remap(entry.Value, map);
-                }
-                return dict;
             }
             return value;
         }
@@ -319,12 +253,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => comps.Find(type.IsInstanceOfType);
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default;
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var found = new List<T>();
@@ -369,7 +297,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => go.GetComponent(type);
 
-        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
     }
 
     public class Behaviour : Component
@@ -447,10 +374,6 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => children[index];
 
-        public int GetSiblingIndex() => parentT is null
-            ? Engine.objects.FindAll(o => o.transform.parentT is null).IndexOf(go)
-            : parentT.children.IndexOf(this);
-
         public Vector3 position
         {
             get { return parentT is null ? localPos : parentT.position + Turn(localPos, parentT.WorldZ); }
@@ -469,22 +392,10 @@ namespace UnityEngine
             set { WorldZ = value.eulerAngles.z; }
         }
 
-        public Quaternion localRotation
-        {
-            get { return Quaternion.Euler(0f, 0f, localZ); }
-            set { localZ = value.eulerAngles.z; }
-        }
-
         public Vector3 eulerAngles
         {
             get { return rotation.eulerAngles; }
             set { WorldZ = value.z; }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localZ = value.z; }
         }
 
         public void Rotate(Vector3 eulers) => localZ += eulers.z;
@@ -520,29 +431,13 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public List<string> triggers = new List<string>();
-        Dictionary<string, double> values = new Dictionary<string, double>();
+        Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
-        public void SetTrigger(string name)
-        {
-            triggers.Add(name);
-            values[name] = 1;
-        }
+        public void SetTrigger(string name) => triggers.Add(name);
 
-        public void ResetTrigger(string name) => values[name] = 0;
+        public void SetBool(string name, bool value) => bools[name] = value;
 
-        public void SetBool(string name, bool value) => values[name] = value ? 1 : 0;
-
-        public bool GetBool(string name) => Get(name) != 0;
-
-        public void SetFloat(string name, float value) => values[name] = value;
-
-        public float GetFloat(string name) => (float)Get(name);
-
-        public void SetInteger(string name, int value) => values[name] = value;
-
-        public int GetInteger(string name) => (int)Get(name);
-
-        double Get(string name) => values.TryGetValue(name, out double v) ? v : 0;
+        public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
     }
 
     public class AudioSource : Behaviour
@@ -564,8 +459,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public bool blocksRaycasts = true;
-        public bool interactable = true;
-        public float alpha = 1f;
     }
 
     public class Camera : Behaviour
@@ -575,7 +468,5 @@ namespace UnityEngine
         public static Camera main => camera ??= (Camera)new GameObject("Main Camera", false).Attach(typeof(Camera));
 
         public Vector3 ScreenToWorldPoint(Vector3 position) => position;
-
-        public Vector3 WorldToScreenPoint(Vector3 position) => position;
     }
 }

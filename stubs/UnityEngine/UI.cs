@@ -1,5 +1,5 @@
 // Stand-in for Unity's UI package (the engine is not here): images, texts, buttons and the grid layout keep their values
-// so the scripts and the host can read them. Nothing is drawn, no input reaches a button unless onClick is invoked, and the
+// so the scripts and the host can read them. Nothing is drawn, no input reaches a button (the host calls the methods a button would), and the
 // only layout is the grid placing its children in cells once a frame.
 using System;
 using System.Collections.Generic;
@@ -16,7 +16,6 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite;
-        public bool preserveAspect;
     }
 
     public class Text : Graphic
@@ -31,43 +30,6 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
-
-        public class ButtonClickedEvent
-        {
-            List<Action> listeners = new List<Action>();
-
-            public void AddListener(Action call) => listeners.Add(call);
-
-            public void RemoveAllListeners() => listeners.Clear();
-
-            public void Invoke()
-            {
-                foreach (Action call in listeners.ToArray())
-                {
-                    try
-                    {
-                        call();
-                    }
-                    catch (Exception e)
-                    {
-                        Debug.LogException(e);
-                    }
-                }
-            }
-
-            internal ButtonClickedEvent Copy(Dictionary<object, object> map)
-            {
-                var copy = new ButtonClickedEvent();
-                foreach (Action call in listeners)
-                {
-                    copy.listeners.Add(call.Target is not null && map.TryGetValue(call.Target, out object target)
-                        ? (Action)Delegate.CreateDelegate(typeof(Action), target, call.Method)
-                        : call);
-                }
-                return copy;
-            }
-        }
     }
 
     public abstract class LayoutGroup : Behaviour
@@ -78,12 +40,7 @@ namespace UnityEngine.UI
 
         public virtual void CalculateLayoutInputHorizontal()
         {
-        }
-
-        public virtual void CalculateLayoutInputVertical()
-        {
-        }
-    }
+        }    }
 
     public class GridLayoutGroup : LayoutGroup
     {
