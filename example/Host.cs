@@ -325,7 +325,8 @@ public static class Host
         return SpawnFigure.Instance != null ? SpawnFigure.Instance.ButtonFigureType : "-";
     }
 
-    static string PathOf(Transform transform)
+    // An object's path in the scene, as `show` prints it
+    public static string PathOf(Transform transform)
     {
         return transform.parent == null ? transform.name : PathOf(transform.parent) + "/" + transform.name;
     }

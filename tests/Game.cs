@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using AppodealAds.Unity.Api;
-using Area730.Notifications;
-using Facebook.Unity;
 using PlayFab;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,9 +20,6 @@ internal static class Game
             Directory.Delete(old, true);
         }
         PlayFabAdmin.Reset();
-        FB.Reset();
-        Appodeal.Reset();
-        AndroidNotifications.Reset();
         s_dir = Path.Combine(Path.GetTempPath(), "merge-tests", Guid.NewGuid().ToString("N"));
         Host.Start(s_dir, "device1", online, seed);
     }
@@ -92,7 +86,7 @@ internal static class Game
     // An object of the scene by its path, e.g. "PlayPanel/TutorialPanel/Text"
     public static GameObject Find(string path)
     {
-        return Engine.Objects.FirstOrDefault(o => PathOf(o.transform) == path);
+        return Engine.Objects.FirstOrDefault(o => Host.PathOf(o.transform) == path);
     }
 
     public static string Text(string path)
@@ -108,10 +102,5 @@ internal static class Game
     public static Quests.ActiveQuestPanel Quest(int panel)
     {
         return Quests.Instance.QuestPanels[panel];
-    }
-
-    private static string PathOf(Transform transform)
-    {
-        return transform.parent == null ? transform.name : PathOf(transform.parent) + "/" + transform.name;
     }
 }
