@@ -44,7 +44,18 @@ public static class Host
         Engine.Step();
     }
 
+    // A command, then frames until the server has answered every call it made
     public static string Execute(string commandLine)
+    {
+        string result = Command(commandLine);
+        while (PlayFabAdmin.AnswersPending)
+        {
+            Engine.Step();
+        }
+        return result;
+    }
+
+    static string Command(string commandLine)
     {
         string[] words = commandLine.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0)

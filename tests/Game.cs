@@ -40,6 +40,13 @@ internal static class Game
         Do("click PlayFabHandler.AutoAuthenticateAnonymously");
     }
 
+    // The wheel's chest prize opened: its panel, three bobbles and the animation's end
+    public static void OpenChest()
+    {
+        Find("ChestPanel").SetActive(true);
+        Do("click Chest.ChestBobble", "click Chest.ChestBobble", "click Chest.ChestBobble", "click Chest.Open");
+    }
+
     public static GameManager Manager => GameManager.Instance;
 
     public static string Player => PlayFabAdmin.CurrentPlayerId;

@@ -11,12 +11,6 @@ using Xunit;
 // Around the board: tutorial, quests, trophies, collection, chest, wheel, ads, saves and timers
 public class MetaTests
 {
-    private static void OpenChest()
-    {
-        Game.Find("ChestPanel").SetActive(true);
-        Game.Do("click Chest.ChestBobble", "click Chest.ChestBobble", "click Chest.ChestBobble", "click Chest.Open");
-    }
-
     [Fact]
     public void TheTutorialShowsEachStageAndClosesAfterTheLeftSlot()
     {
@@ -98,22 +92,18 @@ public class MetaTests
     }
 
     [Fact]
-    public void AFirstMouseOpensItsTrophyWhoseShareButtonPaysTheRewardShown()
+    public void AFirstFigureOpensItsTrophyWhoseShareButtonPaysTheRewardShown()
     {
         MakeAPotion();
-        Game.Do("click AchievementController.CheckBoxClick", "click FacebookHandler.ShareButtonHandler");
-        Game.Put("kettle", 8, 9);
-        Game.Next = "kettle";
-        Game.Do("drag spawn 10");
         Assert.True(Game.Manager.AchievementPanel.activeSelf);
-        Assert.Equal("mouse", Game.Find("TrophyPanel/Figure").GetComponent<Image>().sprite.name);
-        Assert.Equal("x5", Game.Text("TrophyPanel/Reward"));
+        Assert.Equal("potion", Game.Find("TrophyPanel/Figure").GetComponent<Image>().sprite.name);
+        Assert.Equal("x3", Game.Text("TrophyPanel/Reward"));
         Game.Do("click AchievementController.CheckBoxClick", "click AchievementController.CheckBoxClick");
         Assert.True(Game.Find("TrophyPanel/Checkbox/Check").activeSelf);
         Game.Do("click FacebookHandler.ShareButtonHandler");
         Assert.True(Game.Find("TrophyPanel/Shared").activeSelf);
         Assert.False(Game.Manager.AchievementPanel.activeSelf);
-        Assert.Equal(5, Game.Balloons);
+        Assert.Equal(3, Game.Balloons);
     }
 
     [Fact]
@@ -131,6 +121,7 @@ public class MetaTests
         Assert.True(Game.Find("TrophyPanel/Checkbox/Check").activeSelf);
         Game.Do("click FacebookHandler.ShareButtonHandler");
         Assert.True(Game.Find("TrophyPanel/Shared").activeSelf);
+        Assert.Equal(5, Game.Balloons);
     }
 
     [Fact]
@@ -170,12 +161,12 @@ public class MetaTests
         Game.Start(online: true, seed: 38366);
         Game.Login();
         FigurePart kettle = CollectionBox.Instance.FigureParts[1];
-        OpenChest();
-        OpenChest();
+        Game.OpenChest();
+        Game.OpenChest();
         Assert.Equal(new[] { "1/1", "1/1", "0/1" }, new[] { kettle.parts1.text, kettle.parts2.text, kettle.parts3.text });
         Assert.False(kettle.figureCollect.interactable);
         Assert.True(kettle.closed.enabled);
-        OpenChest();
+        Game.OpenChest();
         Assert.Equal("1/1", kettle.parts3.text);
         Assert.True(kettle.figureCollect.interactable);
         Assert.False(kettle.closed.enabled);
@@ -186,7 +177,7 @@ public class MetaTests
     {
         Game.Start(online: true, seed: 5);
         Game.Login();
-        OpenChest();
+        Game.OpenChest();
         Image part = Game.Find("ChestPanel/Part").GetComponent<Image>();
         Assert.True(part.enabled);
         Assert.Equal("turtle_part_1", part.sprite.name);

@@ -16,13 +16,24 @@ public class OnlineTests
         return Game.Player;
     }
 
-    // The player on a device takes a part out of a chest and offers it to the first friend
-    private static void SendAChestPart(string device, string part)
+    // The player on a device takes parts out of chests, one each, and offers them to the first friend
+    private static void SendChestParts(string device, params string[] parts)
     {
         OnDevice(device);
-        Game.Find("ChestPanel").SetActive(true);
-        Game.Do("click Chest.ChestBobble", "click Chest.ChestBobble", "click Chest.ChestBobble", "click Chest.Open");
-        Game.Do("click PlayFabHandler.SetPartToTrade " + part, "click PanelNum#0.SendButtonPress");
+        foreach (string part in parts)
+        {
+            Game.OpenChest();
+        }
+        foreach (string part in parts)
+        {
+            Game.Do("click PlayFabHandler.SetPartToTrade " + part, "click PanelNum#0.SendButtonPress");
+        }
+    }
+
+    // The friends' send panels are built first, then the offers: with one friend, offer N is PanelNum#N+1
+    private static string Accept(int offer)
+    {
+        return Game.Do("click PanelNum#" + (offer + 1) + ".ReceiveItemButtonPress");
     }
 
     private static Transform Offers => Game.Find("HomePanel/Messages/Content").transform;
@@ -119,9 +130,10 @@ public class OnlineTests
     {
         Game.Start(online: true, seed: 5);
         string friend = OnDevice("device2");
-        SendAChestPart("device1", "turtle_part_1");
+        SendChestParts("device1", "turtle_part_1");
         string sender = Game.Player;
         Assert.DoesNotContain("turtle_part_1", PlayFabAdmin.GetItemIds(sender));
+        Assert.Equal("0/1", CollectionBox.Instance.FigureParts[4].parts1.text);
 
         OnDevice("device2");
         Assert.Equal("1", Game.Text("HomePanel/MessagesButton/OfferCount"));
@@ -129,7 +141,7 @@ public class OnlineTests
         Assert.Equal("A friend sent you a figure part.", offer.descr.text);
         Assert.Equal("turtle_part_1", offer.giftIcon.sprite.name);
         Assert.Equal(sender, offer.fromWho);
-        Game.Do("click PanelNum#0.ReceiveItemButtonPress");
+        Accept(0);
         Assert.Contains("turtle_part_1", PlayFabAdmin.GetItemIds(friend));
         Assert.DoesNotContain("turtle_part_1", PlayFabAdmin.GetItemIds(sender));
         Assert.Empty(PlayFabAdmin.GetUserData(friend));
@@ -141,7 +153,7 @@ public class OnlineTests
     {
         Game.Start(online: true, seed: 5);
         string friend = OnDevice("device2");
-        SendAChestPart("device1", "turtle_part_1");
+        SendChestParts("device1", "turtle_part_1");
         string sender = Game.Player;
         string trade = PlayFabAdmin.GetUserData(friend).Keys.Single();
         PlayFabAdmin.BackdateTrade(trade, TimeSpan.FromDays(4));
@@ -153,25 +165,29 @@ public class OnlineTests
         Assert.Contains("turtle_part_1", PlayFabAdmin.GetItemIds(sender));
         Assert.Equal("1/1", CollectionBox.Instance.FigureParts[4].parts1.text);
         OnDevice("device2");
-        Game.Do("click PanelNum#0.ReceiveItemButtonPress");
+        Assert.Equal(1, Offers.childCount);
+        Accept(0);
         Assert.DoesNotContain("turtle_part_1", PlayFabAdmin.GetItemIds(friend));
     }
 
     [Fact]
-    public void AcceptingAnOfferRemovesThatOffersPanelOnly()
+    public void TwoPartsSentInOneSessionAreTwoOffersThatAreBothAccepted()
     {
-        Game.Start(online: true, seed: 1);
-        OnDevice("device2");
-        OnDevice("device3");
-        SendAChestPart("device1", "sign_part_3");
-        SendAChestPart("device3", "tea_part_1");
+        Game.Start(online: true, seed: 5);
+        string friend = OnDevice("device2");
+        SendChestParts("device1", "turtle_part_1", "mouse_part_2");
+        Assert.Empty(PlayFabAdmin.GetItemIds(Game.Player).Where(i => i.Contains("_part_")));
+
         OnDevice("device2");
         Assert.Equal(2, Offers.childCount);
-        int friends = Game.Find("HomePanel/Friends/Content").transform.childCount;
-
-        Game.Do("click PanelNum#0.ReceiveItemButtonPress");
-        Assert.Equal(1, Offers.childCount);
-        Assert.Equal("tea_part_1", Offers.GetChild(0).GetComponent<PanelNum>().giftIcon.sprite.name);
-        Assert.Equal(friends, Game.Find("HomePanel/Friends/Content").transform.childCount);
+        Transform friends = Game.Find("HomePanel/Friends/Content").transform;
+        Assert.Equal(1, friends.childCount);
+        Accept(0);
+        Assert.Equal("mouse_part_2", Offers.GetChild(0).GetComponent<PanelNum>().giftIcon.sprite.name);
+        Accept(0);
+        Assert.Equal(0, Offers.childCount);
+        Assert.Equal(1, friends.childCount);
+        Assert.Equal(new[] { "turtle_part_1", "mouse_part_2" }, PlayFabAdmin.GetItemIds(friend));
+        Assert.Empty(PlayFabAdmin.GetUserData(friend));
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the title's operator side (what PlayFab's Game Manager offers): the game's server is not here, so the host and
 // the tests reach the in-memory server (Server.cs) through this class; the game never calls it. A plain stand-in: reset, seed,
-// read and adjust; no permissions or audit trail. Unknown players, currencies or trades throw ArgumentException.
+// read and adjust, and whether answers are pending; no permissions or audit trail. Unknown players, currencies or trades throw
+// ArgumentException.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,7 +28,11 @@ namespace PlayFab
         public static void Reset()
         {
             Server.Reset();
+            PlayFabClientAPI.DropAnswers();
         }
+
+        // Calls made and not answered yet: they are answered on the next frames
+        public static bool AnswersPending => PlayFabClientAPI.Pending;
 
         public static void Seed(int seed)
         {

@@ -1,7 +1,8 @@
 // Stand-in for the PlayFab client SDK (PlayFabClientAPI, PlayFabError): the game's server is not here: every call is answered
-// at once, in this process, from what the in-memory server (Server.cs) keeps. A plain stand-in: only the calls the game makes,
-// in callback form, exactly one callback called before returning; every call but the logins needs a logged-in player.
-// No networking, queuing, retries or saved credentials.
+// in this process, from what the in-memory server (Server.cs) keeps, on a following frame of the engine's player loop and in
+// the order the calls were made, as the SDK answers. A plain stand-in: only the calls the game makes, in callback form, exactly
+// one callback called with the answer; every call but the logins needs a logged-in player when it is answered.
+// No networking, retries or saved credentials.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,7 +54,38 @@ namespace PlayFab
     {
         private const PlayFabErrorCode Claimed = PlayFabErrorCode.LinkedIdentifierAlreadyClaimed;
 
+        private static readonly Queue<Action> s_answers = new Queue<Action>();
+
+        internal static bool Pending => s_answers.Count > 0;
+
+        // Once a frame, from the engine's player loop: the answers to the calls made before this frame
+        internal static void Answer()
+        {
+            for (int n = s_answers.Count; n > 0; n--)
+            {
+                try
+                {
+                    s_answers.Dequeue()();
+                }
+                catch (Exception e)
+                {
+                    UnityEngine.Debug.LogException(e);
+                }
+            }
+        }
+
+        internal static void DropAnswers()
+        {
+            s_answers.Clear();
+        }
+
         private static void Run<TRequest, TResult>(TRequest request, bool needsLogin, Func<TRequest, TResult> work,
+            Action<TResult> resultCallback, Action<PlayFabError> errorCallback)
+        {
+            s_answers.Enqueue(() => Answer(request, needsLogin, work, resultCallback, errorCallback));
+        }
+
+        private static void Answer<TRequest, TResult>(TRequest request, bool needsLogin, Func<TRequest, TResult> work,
             Action<TResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             TResult result = default(TResult);

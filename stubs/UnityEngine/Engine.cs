@@ -1,6 +1,6 @@
 // Stand-in for Unity's player loop (the engine is not here): scenes built in code, Awake/Start/FixedUpdate/Update found by
-// name, coroutines, InvokeRepeating, the trigger and grid layout passes, engine time and the console log. A frame is one Step called by
-// the host; there is no real clock, no rendering and no late or end-of-frame messages.
+// name, coroutines, InvokeRepeating, the trigger and grid layout passes, the PlayFab stand-in's answers, engine time and the
+// console log. A frame is one Step called by the host; there is no real clock, no rendering and no late or end-of-frame messages.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -72,6 +72,7 @@ namespace UnityEngine
             }
             Each(all, "FixedUpdate");
             Physics2D.TriggerPass();
+            PlayFab.PlayFabClientAPI.Answer();
             Each(all, "Update");
             foreach (Invocation i in invokes.ToArray())
             {

@@ -867,7 +867,14 @@ public class PlayFabHandler : MonoBehaviour
                 PlayFabClientAPI.UpdateUserData(request: new UpdateUserDataRequest() { KeysToRemove = new List<string>() { trade_id } },
                         resultCallback: resultCallback =>
                         {
-                            Destroy(tradePanelContent.transform.GetChild(_tradesnum - 1).gameObject);
+                            foreach (Transform _panel in tradePanelContent.transform)
+                            {
+                                if (_panel.GetComponent<PanelNum>().obj_trade_id == trade_id)
+                                {
+                                    Destroy(_panel.gameObject);
+                                    break;
+                                }
+                            }
 
                             if (Application.platform == RuntimePlatform.IPhonePlayer)
                             {
@@ -1132,6 +1139,11 @@ public class PlayFabHandler : MonoBehaviour
         int _balloons;
         result.VirtualCurrency.TryGetValue("BA", out _balloons);
         GameManager.Instance.handsLeft = _balloons;
+
+        foreach (FigurePart _part in CollectionBox.Instance.FigureParts)
+        {
+            _part.parts1Amount = _part.parts2Amount = _part.parts3Amount = 0;
+        }
 
         for (int i = 0; i < result.Inventory.Count; i++)
         {

@@ -74,8 +74,11 @@ public class AchievementController : MonoBehaviour
     {
         switch (_id)
         {
-            case 14:
+            case 13:
                 PlayFabHandler.Instance.AddBalloons(3);
+                break;
+            case 14:
+                PlayFabHandler.Instance.AddBalloons(5);
                 break;
             case 15:
                 PlayFabHandler.Instance.AddBalloons(5);
