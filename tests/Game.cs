@@ -47,6 +47,16 @@ internal static class Game
         Do("click Chest.ChestBobble", "click Chest.ChestBobble", "click Chest.ChestBobble", "click Chest.Open");
     }
 
+    // The tutorial's first five stages passed: its last stage opens the left slot's trial
+    public static void SkipToTheTutorialsLastStage()
+    {
+        for (int i = 0; i < 5; i++)
+        {
+            TutorialController.Instance.AddToTutStage();
+        }
+        TutorialController.Instance.TutorialUpdate();
+    }
+
     public static GameManager Manager => GameManager.Instance;
 
     public static string Player => PlayFabAdmin.CurrentPlayerId;

@@ -12,16 +12,20 @@ using Xunit;
 public class MetaTests
 {
     [Fact]
-    public void TheTutorialShowsEachStageAndClosesAfterTheLeftSlot()
+    public void TheTutorialShowsEachStageGoesOnAfterARestartAndClosesAfterTheLeftSlot()
     {
-        Game.Start();
+        Game.Start(online: true);
+        Game.Login();
         Game.Do("play");
         Func<string> stage = () => Game.Text("PlayPanel/TutorialPanel/Text");
         Game.Next = "sheep";
         Game.Do("drag spawn 13");
         Assert.Equal("Put three sheep side by side to make a potion.", stage());
         Game.Next = "sheep";
-        Game.Do("drag spawn 8");
+        Game.Do("drag spawn 8", "quit");
+        Game.Reopen(online: true);
+        Game.Login();
+        Game.Do("play");
         Assert.Equal("Pick a figure up with the hand of god: drag the hand onto it.", stage());
         Game.Do("drag hand 8");
         Assert.Null(Game.At(8));
@@ -41,6 +45,21 @@ public class MetaTests
         Game.Do("drag spawn left");
         Assert.True(Game.Manager.tutorialDone);
         Assert.False(Game.Shown("PlayPanel/TutorialPanel"));
+        Assert.Equal(1, PlayFabAdmin.GetStatistic(Game.Player, "tutdone"));
+    }
+
+    [Fact]
+    public void ATutorialFinishedOfflineIsKnownFinishedAtTheNextStart()
+    {
+        Game.Start();
+        Game.Do("play");
+        Game.SkipToTheTutorialsLastStage();
+        Game.Next = "sheep";
+        Game.Do("drag spawn left", "away 1", "play");
+        Assert.False(Game.Shown("PlayPanel/TutorialPanel"));
+        Game.Do("click GameManager.RestartButtonHandler", "click GameManager.YesButtonHandler", "play");
+        Assert.False(Game.Shown("PlayPanel/TutorialPanel"));
+        Assert.InRange(Enumerable.Range(0, 36).Count(i => Game.At(i) != null), 5, 6);
     }
 
     [Fact]

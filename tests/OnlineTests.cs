@@ -84,11 +84,7 @@ public class OnlineTests
         Game.Start(online: true);
         Game.Login();
         Game.Do("play");
-        for (int i = 0; i < 5; i++)
-        {
-            TutorialController.Instance.AddToTutStage();
-        }
-        TutorialController.Instance.TutorialUpdate();
+        Game.SkipToTheTutorialsLastStage();
         Game.Next = "sheep";
         Game.Do("drag spawn left");
         Assert.Equal(1, PlayFabAdmin.GetStatistic(Game.Player, "tutdone"));
@@ -99,6 +95,23 @@ public class OnlineTests
         Game.Do("play");
         Assert.False(Game.Shown("PlayPanel/TutorialPanel"));
         Assert.InRange(Enumerable.Range(0, 36).Count(i => Game.At(i) != null), 5, 6);
+    }
+
+    [Fact]
+    public void TheTutorialsTrialSlotIsTakenBackWhenItsTimeRunsOutWhileAway()
+    {
+        Game.Start(online: true);
+        Game.Login();
+        Game.Do("play");
+        Game.SkipToTheTutorialsLastStage();
+        Game.Next = "sheep";
+        Game.Do("drag spawn left");
+        Assert.Equal(1, Game.Manager.leftHoldingSlot.isBought);
+        Game.Do("away 2");
+        Game.Login();
+        Game.Do("play");
+        Assert.Equal(0, Game.Manager.leftHoldingSlot.isBought);
+        Assert.True(Game.Manager.leftCell.enabled);
     }
 
     [Fact]

@@ -30,6 +30,16 @@ public class TutorialController : MonoBehaviour
         return m_tutStage;
     }
 
+    // The stage saved on this device; past the last one the tutorial is done
+    public void SetTutStage(int _stage)
+    {
+        m_tutStage = _stage;
+        if (m_tutStage > m_lastStage)
+        {
+            GameManager.Instance.tutorialDone = true;
+        }
+    }
+
     public void TutorialUpdate()
     {
         if (m_tutStage > m_lastStage)
@@ -53,6 +63,7 @@ public class TutorialController : MonoBehaviour
             GameManager.Instance.leftCell.enabled = false;
             GameManager.Instance.HolderSlotTime = new TimeSpan(0, m_trialMinutes, 0);
             GameManager.Instance.tutHolderTimeSpent = 0;
+            PlayFabHandler.Instance.UpdateTutHolderSlotSpent(0);
         }
     }
 }

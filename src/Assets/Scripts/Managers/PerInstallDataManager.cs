@@ -23,6 +23,7 @@ public class PerInstallDataManager
             s_PerInstData.s_firsttime = _firsttime;
         }
         s_PerInstData.s_tutorialStage = _tutStage;
+        s_PerInstData.s_tutControllerStage = TutorialController.Instance.GetTutStage();
         s_PerInstData.s_leftSlotBought = _leftSlotBought;
         s_PerInstData.s_rightSlotBought = _rightSlotBough;
         s_PerInstData.s_CloseTime = _datetime;
@@ -89,6 +90,7 @@ public class PerInstallDataManager
     {
         GameManager.Instance.firstTime = s_PerInstData.s_firsttime;
         GameManager.Instance.IncrementTutStage(s_PerInstData.s_tutorialStage);
+        TutorialController.Instance.SetTutStage(s_PerInstData.s_tutControllerStage);
         GameManager.Instance.leftHoldingSlot.isBought = s_PerInstData.s_leftSlotBought;
         GameManager.Instance.rightHoldingSlot.isBought = s_PerInstData.s_rightSlotBought;
 
@@ -116,6 +118,7 @@ public class PerInstallData
     // SaveData copies the flag only while it is true
     public bool s_firsttime = true;
     public int s_tutorialStage;
+    public int s_tutControllerStage;
     public int s_leftSlotBought;
     public int s_rightSlotBought;
     public DateTime s_CloseTime;
