@@ -47,14 +47,17 @@ internal static class Game
         Do("click Chest.ChestBobble", "click Chest.ChestBobble", "click Chest.ChestBobble", "click Chest.Open");
     }
 
-    // The tutorial's first five stages passed: its last stage opens the left slot's trial
-    public static void SkipToTheTutorialsLastStage()
+    // Play, the tutorial's first five stages passed, then its last: a figure dropped in the left slot's trial
+    public static void PlayThroughTheTutorial()
     {
+        Do("play");
         for (int i = 0; i < 5; i++)
         {
             TutorialController.Instance.AddToTutStage();
         }
         TutorialController.Instance.TutorialUpdate();
+        Next = "sheep";
+        Do("drag spawn left");
     }
 
     public static GameManager Manager => GameManager.Instance;

@@ -52,10 +52,8 @@ public class MetaTests
     public void ATutorialFinishedOfflineIsKnownFinishedAtTheNextStart()
     {
         Game.Start();
-        Game.Do("play");
-        Game.SkipToTheTutorialsLastStage();
-        Game.Next = "sheep";
-        Game.Do("drag spawn left", "away 1", "play");
+        Game.PlayThroughTheTutorial();
+        Game.Do("away 1", "play");
         Assert.False(Game.Shown("PlayPanel/TutorialPanel"));
         Game.Do("click GameManager.RestartButtonHandler", "click GameManager.YesButtonHandler", "play");
         Assert.False(Game.Shown("PlayPanel/TutorialPanel"));

@@ -83,10 +83,7 @@ public class OnlineTests
     {
         Game.Start(online: true);
         Game.Login();
-        Game.Do("play");
-        Game.SkipToTheTutorialsLastStage();
-        Game.Next = "sheep";
-        Game.Do("drag spawn left");
+        Game.PlayThroughTheTutorial();
         Assert.Equal(1, PlayFabAdmin.GetStatistic(Game.Player, "tutdone"));
 
         Game.Reopen(online: true);
@@ -102,10 +99,7 @@ public class OnlineTests
     {
         Game.Start(online: true);
         Game.Login();
-        Game.Do("play");
-        Game.SkipToTheTutorialsLastStage();
-        Game.Next = "sheep";
-        Game.Do("drag spawn left");
+        Game.PlayThroughTheTutorial();
         Assert.Equal(1, Game.Manager.leftHoldingSlot.isBought);
         Game.Do("away 2");
         Game.Login();
