@@ -260,7 +260,7 @@ public static class Host
         PerInstallDataManager saved = MySerializer.Load<PerInstallDataManager>(true);
         if (saved == null)
         {
-            return "away: nothing saved on this device yet (the game saves once played)";
+            return "away: nothing saved on this device yet";
         }
         saved.s_PerInstData.s_CloseTime -= TimeSpan.FromHours(hours);
         MySerializer.Save(saved, true);
@@ -307,6 +307,11 @@ public static class Host
             {
                 lines.Add(PathOf(go.transform) + ": " + text.text);
             }
+        }
+        List<string> off = Live<Button>().Where(b => b.gameObject.activeInHierarchy && !b.interactable).Select(b => PathOf(b.transform)).ToList();
+        if (off.Count > 0)
+        {
+            lines.Add("off: " + string.Join(", ", off));
         }
         return string.Join("\n", lines);
     }

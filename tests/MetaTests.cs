@@ -340,17 +340,35 @@ public class MetaTests
     }
 
     [Fact]
-    public void ARewardedAdGivesABalloonAndRestsTheAdButtonForItsTime()
+    public void ARewardedAdGivesABalloonAndRestsTheAdButtonForItsTimeEvenAcrossARestart()
     {
         Game.Start(online: true);
         Game.Login();
+        Func<string> off = () => Game.Do("show").Split('\n').Last(l => l.StartsWith("off: "));
         Game.Do("click GameManager.BuyHandOfGodOneButtonHandler");
         Assert.Equal(1, Game.Balloons);
-        Assert.False(Game.Manager.AdButton.interactable);
         Assert.Equal(TimeSpan.FromMinutes(30), Game.Manager.AdTime);
-        Game.Manager.LastTime -= TimeSpan.FromMinutes(31);
+        Game.Do("away 0.25");
+        Game.Login();
+        Assert.Contains("HomePanel/AdButton", off());
+        Game.Manager.LastTime -= TimeSpan.FromMinutes(16);
         Game.Do("wait 5");
-        Assert.True(Game.Manager.AdButton.interactable);
+        Assert.DoesNotContain("HomePanel/AdButton", off());
+    }
+
+    [Fact]
+    public void AQuestClaimedWithoutPlayingStaysClaimedAfterARestart()
+    {
+        Game.Start(online: true);
+        Game.Login();
+        Quests.Instance.ActivateQuest(60, 10);
+        Game.Do("away 0.01");
+        Game.Login();
+        Game.Do("click Quests.RetrieveQuestReward 0", "away 0.1");
+        Game.Login();
+        Assert.False(Game.Quest(0).active);
+        Game.Do("click Quests.RetrieveQuestReward 0");
+        Assert.Equal(3, Game.Balloons);
     }
 
     [Fact]

@@ -1137,10 +1137,10 @@ public class GameManager : MonoBehaviour
         if (isInitialized)
         {
             m_GameData.SaveData(AllTiles, leftHoldingSlot, rightHoldingSlot, CurTurn, SpawnFigure.Instance.ButtonFigureType);
-            m_UserData.SaveData(tutStage, firstTime, leftHoldingSlot.isBought, rightHoldingSlot.isBought, CurTime, QuestTime, AdTime, HolderSlotTime);
             MySerializer.Save<DataManager>(m_GameData, false);
-            MySerializer.Save<PerInstallDataManager>(m_UserData, true);
         }    
+        m_UserData.SaveData(tutStage, firstTime, leftHoldingSlot.isBought, rightHoldingSlot.isBought, CurTime, QuestTime, AdTime, HolderSlotTime);
+        MySerializer.Save<PerInstallDataManager>(m_UserData, true);
     }
 
     void LoadUserData()
