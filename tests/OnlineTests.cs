@@ -183,7 +183,7 @@ public class OnlineTests
         Game.Start(online: true, seed: 5);
         string friend = OnDevice("device2");
         SendChestParts("device1", "turtle_part_1", "mouse_part_2");
-        Assert.Empty(PlayFabAdmin.GetItemIds(Game.Player).Where(i => i.Contains("_part_")));
+        Assert.DoesNotContain(PlayFabAdmin.GetItemIds(Game.Player), i => i.Contains("_part_"));
 
         OnDevice("device2");
         Assert.Equal(2, Offers.childCount);
