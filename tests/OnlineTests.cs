@@ -20,7 +20,7 @@ public class OnlineTests
     private static void SendChestParts(string device, params string[] parts)
     {
         OnDevice(device);
-        foreach (string part in parts)
+        for (int i = 0; i < parts.Length; i++)
         {
             Game.OpenChest();
         }
@@ -31,9 +31,9 @@ public class OnlineTests
     }
 
     // The friends' send panels are built first, then the offers: with one friend, offer N is PanelNum#N+1
-    private static string Accept(int offer)
+    private static void Accept(int offer)
     {
-        return Game.Do("click PanelNum#" + (offer + 1) + ".ReceiveItemButtonPress");
+        Game.Do("click PanelNum#" + (offer + 1) + ".ReceiveItemButtonPress");
     }
 
     private static Transform Offers => Game.Find("HomePanel/Messages/Content").transform;

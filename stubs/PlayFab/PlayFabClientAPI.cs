@@ -82,10 +82,10 @@ namespace PlayFab
         private static void Run<TRequest, TResult>(TRequest request, bool needsLogin, Func<TRequest, TResult> work,
             Action<TResult> resultCallback, Action<PlayFabError> errorCallback)
         {
-            s_answers.Enqueue(() => Answer(request, needsLogin, work, resultCallback, errorCallback));
+            s_answers.Enqueue(() => AnswerCall(request, needsLogin, work, resultCallback, errorCallback));
         }
 
-        private static void Answer<TRequest, TResult>(TRequest request, bool needsLogin, Func<TRequest, TResult> work,
+        private static void AnswerCall<TRequest, TResult>(TRequest request, bool needsLogin, Func<TRequest, TResult> work,
             Action<TResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             TResult result = default(TResult);
