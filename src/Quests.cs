@@ -48,7 +48,7 @@ public class Quests : MonoBehaviour
 		
         for (int i = 0; i < 3; i++)
         {
-            if (QuestPanels[i].active && QuestPanels[i].gathered == QuestPanels[i].needed)
+            if (QuestPanels[i].active && QuestPanels[i].gathered >= QuestPanels[i].needed)
             {
                 QuestPanels[i].ready = true;
                 QuestPanels[i + 3].ready = true;

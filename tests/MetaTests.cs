@@ -372,6 +372,16 @@ public class MetaTests
     }
 
     [Fact]
+    public void AQuestCountedPastWhatItNeedsComesBackReadyToClaim()
+    {
+        Game.Start();
+        Quests.Instance.ActivateQuest(60, 0);
+        Game.Quest(0).gathered = Game.Quest(0).needed + 1;
+        Game.Do("away 0.01", "click Quests.RetrieveQuestReward 0");
+        Assert.False(Game.Quest(0).active);
+    }
+
+    [Fact]
     public void TheWheelAndTheQuestTimerScheduleNotificationsThatTheNextStartCancels()
     {
         Game.Start(online: true);
