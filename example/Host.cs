@@ -153,7 +153,7 @@ public static class Host
         {
             return "drag to a tile 0-35, left or right";
         }
-        if (!figure.gameObject.activeInHierarchy)
+        if (figure == null || !figure.gameObject.activeInHierarchy)
         {
             return "drag " + from + ": not on the screen (play first)";
         }
@@ -260,6 +260,7 @@ public static class Host
         PerInstallDataManager saved = MySerializer.Load<PerInstallDataManager>(true);
         if (saved == null)
         {
+            Engine.SendApplicationPause(false);
             return "away: nothing saved on this device yet";
         }
         saved.s_PerInstData.s_CloseTime -= TimeSpan.FromHours(hours);

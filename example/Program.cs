@@ -20,8 +20,9 @@ public static class Program
                 case "--device" when i + 1 < args.Length:
                     device = args[++i];
                     break;
-                case "--seed" when i + 1 < args.Length:
-                    seed = int.Parse(args[++i], CultureInfo.InvariantCulture);
+                case "--seed" when i + 1 < args.Length && int.TryParse(args[i + 1], NumberStyles.Integer, CultureInfo.InvariantCulture, out int parsed):
+                    seed = parsed;
+                    i++;
                     break;
                 case "--online":
                     online = true;

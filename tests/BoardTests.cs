@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -9,6 +10,13 @@ public class BoardTests
     private static int[] Holding(string figure)
     {
         return Enumerable.Range(0, 36).Where(i => Game.At(i) == figure).ToArray();
+    }
+
+    // The pointer moved onto a place, where the cursor (a twentieth of the screen above it) carries the figure
+    private static void PointAt(Transform place)
+    {
+        Input.mousePosition = place.position - new Vector3(0, Screen.currentResolution.height / 20, 0);
+        Game.Do("wait 0.1");
     }
 
     [Fact]
@@ -152,6 +160,36 @@ public class BoardTests
         Assert.Equal("scroll", Game.At(12));
         Assert.Null(Game.At(0));
         Assert.Null(Game.At(6));
+        Assert.True(Game.Manager.AchievementPanel.activeSelf);
+        Assert.Equal("scroll", AchievementController.Instance.figure.sprite.name);
+
+        // a soldier trapped away from the figure played: its scroll completes a group of scrolls
+        Game.Clear();
+        Game.Put("soldier", 7);
+        Game.Put("scroll", 6, 8);
+        Game.Put("rose", 13, 19);
+        Game.Next = "hole";
+        Game.Do("drag spawn 1", "wait 1");
+        Assert.Equal("sign", Game.At(7));
+        Assert.Equal(new[] { 1, 7 }, Enumerable.Range(0, 36).Where(i => Game.At(i) != null));
+        Assert.Equal("sign", AchievementController.Instance.figure.sprite.name);
+    }
+
+    [Fact]
+    public void AFigureCarriedFromATileOverASlotThatTakesNothingDropsOnTheTile()
+    {
+        Game.Start();
+        Game.Do("play");
+        Game.Next = "potion";
+        Draggable figure = SpawnFigure.Instance.GetComponent<Draggable>();
+        PointAt(figure.transform);
+        figure.OnBeginDrag(new PointerEventData());
+        PointAt(Game.Tile(0).transform);
+        PointAt(Game.Manager.leftHoldingSlot.transform);
+        figure.OnEndDrag(new PointerEventData());
+        Game.Do("wait 1");
+        Assert.Equal("potion", Game.At(0));
+        Assert.False(Game.Manager.leftHoldingSlot.isOccupied);
     }
 
     [Fact]

@@ -38,6 +38,7 @@ namespace Facebook.Unity
     public class ShareResult
     {
         public string Error;
+        public bool Cancelled;
     }
 
     public static class FB

@@ -105,6 +105,11 @@ public class Draggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
                     && m_raycast.transform.gameObject.GetComponent<HolderSlot>().isBought == 1
                     && isHandOfGod == false && fromLeftHoldingSlot == false && fromRightHoldingSlot == false)
                 {
+                    if (m_dropTarget != null && m_dropTarget.GetComponent<Tile>() != null)
+                    {
+                        m_dropTarget.GetComponent<Tile>().FigureHighlight(false);
+                        m_dropTarget.GetComponent<Tile>().TileHighlightDefault();
+                    }
                     m_dropTarget = m_raycast.transform.gameObject;
                     m_dropReference = m_raycast.transform.gameObject.GetComponent<DropZone>();
                 }
@@ -169,7 +174,7 @@ public class Draggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
                     m_dropTarget.GetComponent<Tile>().FigureHighlight(false);
                 }
 
-                m_raycast.transform.gameObject.GetComponent<DropZone>().DropOverride(this);
+                m_dropReference.DropOverride(this);
 
                 if (m_dropReference.gameObject.GetComponent<HolderSlot>() == null)
 

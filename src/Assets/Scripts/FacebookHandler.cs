@@ -73,7 +73,7 @@ public class FacebookHandler : MonoBehaviour
         {
             FB.ShareLink(new Uri(m_shareUrl), "", "", null, result =>
             {
-                if (result.Error == null)
+                if (result.Error == null && !result.Cancelled)
                 {
                     AchievementController.Instance.sharetext.SetActive(true);
                     AchievementController.Instance.RewardForShare(m_figShareID);

@@ -352,7 +352,7 @@ public class GameManager : MonoBehaviour
         {
             if(!mercTilesToMerge.Contains(lastMercTile))
             {
-                int topIndex = mercTilesToMerge[0].index;
+                int topIndex = -1;
                 for (int i = 0; i < mercTilesToMerge.Count; i++)
                 {
                     if (topIndex < mercTilesToMerge[i].index)
@@ -719,6 +719,8 @@ public class GameManager : MonoBehaviour
         lastMercTile.isOccupied = true;
         lastMercTile.TileHighlightTaken();
         lastMercTile.checkedThisTurn = false;
+        lastTile = lastMercTile;
+        CheckSeen(lastTile.tileFigureName);
         PostMergeMerge();
     }
 

@@ -268,6 +268,7 @@ public class PlayFabHandler : MonoBehaviour
 
     private void FBAuthenticateCallback(LoginResult res)
     {
+        PlayFabID = res.PlayFabId;
         ReLinkDevice();
 
         loginClose.interactable = true;
@@ -296,9 +297,7 @@ public class PlayFabHandler : MonoBehaviour
     public void LinkFacebookAccount(string _token)
     {
         var request = new LinkFacebookAccountRequest { AccessToken = _token, ForceLink = true };
-        PlayFabClientAPI.LinkFacebookAccount(request, OnFBLinked, error =>
-        {
-        });
+        PlayFabClientAPI.LinkFacebookAccount(request, OnFBLinked, OnApiCallError);
     }
 
     private void OnFBLinked(LinkFacebookAccountResult FBLinkResult)
@@ -896,6 +895,7 @@ public class PlayFabHandler : MonoBehaviour
         }
 
         Debug.Log("Examining trade from: " + player_id);
+        int _iter = iter;
         PlayFabClientAPI.GetTradeStatus(new GetTradeStatusRequest { TradeId = trade_id, OfferingPlayerId = player_id }
             , result =>
             {
@@ -904,7 +904,7 @@ public class PlayFabHandler : MonoBehaviour
                 GameObject _holder = Instantiate(tradePanelPrefab);
                 _holder.transform.Rotate(new Vector3(0, 0, 90.0f));
                 _holder.transform.GetComponent<PanelNum>().SetStuff("Your amazing friend Nr." + tradePanelContent.transform.childCount, TradingTexts[1], TradingTexts[0],
-                  iter, result.Trade.TradeId, result.Trade.OfferingPlayerId);
+                  _iter, result.Trade.TradeId, result.Trade.OfferingPlayerId);
                 _holder.GetComponent<PanelNum>().giftIcon.sprite = allPartIcons[result.Trade.OfferedCatalogItemIds[0]];
                 _holder.transform.SetParent(tradePanelContent.transform);
             },
@@ -1614,6 +1614,11 @@ public class PlayFabHandler : MonoBehaviour
         }
 
         Debug.LogError(String.Format("Playfab ran into a snag: {0}\n {1}\n {2}\n", httpCode, error, details));
+
+        if (Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            Handheld.StopActivityIndicator();
+        }
     }
 }
 

@@ -25,6 +25,8 @@ public class AutoGridLayout : GridLayoutGroup
             if (columnsF <= 0)
                 columnsF = 1;
             rowF = Mathf.CeilToInt(transform.childCount / columnsF);
+            if (rowF <= 0)
+                rowF = 1;
         }
         else
         {
@@ -32,6 +34,8 @@ public class AutoGridLayout : GridLayoutGroup
             if (rowF <= 0)
                 rowF = 1;
             columnsF = Mathf.CeilToInt(transform.childCount / rowF);
+            if (columnsF <= 0)
+                columnsF = 1;
         }
 
         var fitHeight = (rectTransform.rect.height - ((rowF - 1) * spacing.y) - (padding.top + padding.bottom));
