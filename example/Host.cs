@@ -193,7 +193,7 @@ public static class Host
     }
 
     // HiddenCursor sits a twentieth of the screen height above the pointer
-    static void PointAt(Vector3 point)
+    public static void PointAt(Vector3 point)
     {
         int lift = Screen.currentResolution.height / 20;
         Input.mousePosition = new Vector3(point.x, point.y - lift, 0);

@@ -12,10 +12,10 @@ public class BoardTests
         return Enumerable.Range(0, 36).Where(i => Game.At(i) == figure).ToArray();
     }
 
-    // The pointer moved onto a place, where the cursor (a twentieth of the screen above it) carries the figure
+    // The pointer moved onto a place, where the cursor carries the figure
     private static void PointAt(Transform place)
     {
-        Input.mousePosition = place.position - new Vector3(0, Screen.currentResolution.height / 20, 0);
+        Host.PointAt(place.position);
         Game.Do("wait 0.1");
     }
 
