@@ -148,11 +148,13 @@ public class OnlineTests
         Assert.Equal("A friend sent you a figure part.", offer.descr.text);
         Assert.Equal("turtle_part_1", offer.giftIcon.sprite.name);
         Assert.Equal(sender, offer.fromWho);
+        Assert.Equal("0/1", CollectionBox.Instance.FigureParts[4].parts1.text);
         Accept(0);
         Assert.Contains("turtle_part_1", PlayFabAdmin.GetItemIds(friend));
         Assert.DoesNotContain("turtle_part_1", PlayFabAdmin.GetItemIds(sender));
         Assert.Empty(PlayFabAdmin.GetUserData(friend));
         Assert.Equal(0, Offers.childCount);
+        Assert.Equal("1/1", CollectionBox.Instance.FigureParts[4].parts1.text);
     }
 
     [Fact]

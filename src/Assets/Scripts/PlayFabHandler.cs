@@ -880,6 +880,7 @@ public class PlayFabHandler : MonoBehaviour
                                 Handheld.StopActivityIndicator();
                             }
                             Debug.Log("Trade data removed.");
+                            GetInventory();
                         },
                         errorCallback: OnApiCallError);
             },
