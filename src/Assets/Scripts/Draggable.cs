@@ -40,7 +40,7 @@ public class Draggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
     {
         if (pickedUp)
         {
-            m_raycast = Physics2D.Raycast((Vector2)transform.position, (Vector2)Vector3.forward, 100);
+            m_raycast = Physics2D.Raycast(transform.position, Vector3.forward, 100);
             if (m_raycast)
             {
                 if (m_raycast.transform.gameObject.GetComponent<Tile>() != null)

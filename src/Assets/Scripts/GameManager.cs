@@ -1243,8 +1243,8 @@ public class GameManager : MonoBehaviour
             {
                 tutHolderTimeSpent = 1;
                 leftCell.enabled = true;
-                leftHoldingSlot.GetComponent<HolderSlot>().isBought = 0;
-                leftHoldingSlot.GetComponent<HolderSlot>().GetComponent<Button>().enabled = true;
+                leftHoldingSlot.isBought = 0;
+                leftHoldingSlot.GetComponent<Button>().enabled = true;
                 PlayFabHandler.Instance.UpdateTutHolderSlotSpent(tutHolderTimeSpent);
             }
         }
@@ -1274,8 +1274,8 @@ public class GameManager : MonoBehaviour
             {
                 tutHolderTimeSpent = 1;
                 leftCell.enabled = true;
-                leftHoldingSlot.GetComponent<HolderSlot>().isBought = 0;
-                leftHoldingSlot.GetComponent<HolderSlot>().GetComponent<Button>().enabled = true;
+                leftHoldingSlot.isBought = 0;
+                leftHoldingSlot.GetComponent<Button>().enabled = true;
                 PlayFabHandler.Instance.UpdateTutHolderSlotSpent(tutHolderTimeSpent);
             }
         }

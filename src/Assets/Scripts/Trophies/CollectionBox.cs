@@ -82,7 +82,7 @@ public class CollectionBox : MonoBehaviour
             {
                 FigureParts[i].figureCollect.interactable = false;
                 FigureParts[i].ready = false;
-                FigureParts[i].figureWhole.GetComponent<Image>().color = new Color(1, 1, 1, 0.6f);
+                FigureParts[i].figureWhole.color = new Color(1, 1, 1, 0.6f);
             }
             // Seen is the optical illusion for the magic figure. If parts remain
             if (FigureParts[i].seen)
