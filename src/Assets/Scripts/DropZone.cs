@@ -3,8 +3,6 @@ using UnityEngine.UI;
 
 public class DropZone : MonoBehaviour
 {
-    Image tempObjRef;
-    Draggable d;
     Tile tempTile;
 
     public static DropZone Instance;
@@ -16,18 +14,15 @@ public class DropZone : MonoBehaviour
 
     public void DropOverride(Draggable _pickedUpFigure) //Called from the draggable in OnEndDrag, collects info and throws to GameManager
     {
-        d = _pickedUpFigure;
-        tempObjRef = _pickedUpFigure.gameObject.GetComponent<Image>();
-
         if (this.gameObject.GetComponent<Tile>()) //Tile area
         {
             tempTile = _pickedUpFigure.m_dropTarget.GetComponent<Tile>();
 
             if (tempTile.isOccupied == false)
             {
-                if (d.isCannon == false && d.isHandOfGod == false) //Place the located figure on the right spot 
+                if (_pickedUpFigure.isCannon == false && _pickedUpFigure.isHandOfGod == false) //Place the located figure on the right spot 
                 {
-                    if (tempObjRef.sprite.name.Contains("soldier") == true)
+                    if (_pickedUpFigure.GetComponent<Image>().sprite.name.Contains("soldier") == true)
                     {
                         tempTile.isCitizen = true;
                         GameManager.Instance.citizenTiles.Add(tempTile);
@@ -43,14 +38,14 @@ public class DropZone : MonoBehaviour
 
                     GameManager.Instance.DropUpdate(tempTile);
 
-                    if (d.fromLeftHoldingSlot)
+                    if (_pickedUpFigure.fromLeftHoldingSlot)
                     {
                         GameManager.Instance.leftHoldingSlot.isOccupied = false;
                         GameManager.Instance.leftHoldingSlot.heldFigureName = null;
                         _pickedUpFigure.GetComponent<Image>().sprite = null;
                     }
 
-                    else if (d.fromRightHoldingSlot)
+                    else if (_pickedUpFigure.fromRightHoldingSlot)
                     {
                         GameManager.Instance.rightHoldingSlot.isOccupied = false;
                         GameManager.Instance.rightHoldingSlot.heldFigureName = null;
@@ -64,11 +59,11 @@ public class DropZone : MonoBehaviour
                 }
                 else
                 {
-                    d.parentToReturnTo = d.oldParent;
+                    _pickedUpFigure.parentToReturnTo = _pickedUpFigure.oldParent;
                 }
 
             }
-            else if (d.isCannon == true)//Cannon fire
+            else if (_pickedUpFigure.isCannon == true)//Cannon fire
             {
                 if (TutorialController.Instance.GetTutStage() == 4)
                 {
@@ -88,21 +83,21 @@ public class DropZone : MonoBehaviour
                         GameManager.Instance.CurTurn++;
                     }
                     
-                    if (d.fromLeftHoldingSlot)
+                    if (_pickedUpFigure.fromLeftHoldingSlot)
                     {
                         GameManager.Instance.leftHoldingSlot.isOccupied = false;
                         GameManager.Instance.leftHoldingSlot.heldFigureName = null;
 
-                        d.isCannon = false;
+                        _pickedUpFigure.isCannon = false;
                         _pickedUpFigure.GetComponent<Image>().sprite = null;
                     }
 
-                    else if (d.fromRightHoldingSlot)
+                    else if (_pickedUpFigure.fromRightHoldingSlot)
                     {
                         GameManager.Instance.rightHoldingSlot.isOccupied = false;
                         GameManager.Instance.rightHoldingSlot.heldFigureName = null;
 
-                        d.isCannon = false;
+                        _pickedUpFigure.isCannon = false;
                         _pickedUpFigure.GetComponent<Image>().sprite = null;
                     }
                     
@@ -120,21 +115,21 @@ public class DropZone : MonoBehaviour
 
 
 
-                    if (d.fromLeftHoldingSlot)
+                    if (_pickedUpFigure.fromLeftHoldingSlot)
                     {
                         GameManager.Instance.leftHoldingSlot.isOccupied = false;
                         GameManager.Instance.leftHoldingSlot.heldFigureName = null;
 
-                        d.isCannon = false;
+                        _pickedUpFigure.isCannon = false;
                         _pickedUpFigure.GetComponent<Image>().sprite = null;
                     }
 
-                    else if (d.fromRightHoldingSlot)
+                    else if (_pickedUpFigure.fromRightHoldingSlot)
                     {
                         GameManager.Instance.rightHoldingSlot.isOccupied = false;
                         GameManager.Instance.rightHoldingSlot.heldFigureName = null;
 
-                        d.isCannon = false;
+                        _pickedUpFigure.isCannon = false;
                         _pickedUpFigure.GetComponent<Image>().sprite = null;
                     }
                     
@@ -146,7 +141,7 @@ public class DropZone : MonoBehaviour
 
                 GameManager.Instance.DropUpdate(tempTile);
             }
-            else if (d.isHandOfGod == true)
+            else if (_pickedUpFigure.isHandOfGod == true)
             {
                 GameManager.Instance.pickUpSource.Play();
                 if (TutorialController.Instance.GetTutStage() == 3)
@@ -173,7 +168,7 @@ public class DropZone : MonoBehaviour
             }
 
         }
-        else if (this.gameObject.name.Contains("Left") && d.isHandOfGod == false && d.fromRightHoldingSlot == false) //Left Holding Slot
+        else if (this.gameObject.name.Contains("Left") && _pickedUpFigure.isHandOfGod == false && _pickedUpFigure.fromRightHoldingSlot == false) //Left Holding Slot
         {
             if (TutorialController.Instance.GetTutStage() == 6)
             {
@@ -194,7 +189,7 @@ public class DropZone : MonoBehaviour
                 SpawnFigure.Instance.SpawnNext();
             }
         }
-        else if (this.gameObject.name.Contains("Right") && d.isHandOfGod == false && d.fromLeftHoldingSlot == false)//Right Holding Slot
+        else if (this.gameObject.name.Contains("Right") && _pickedUpFigure.isHandOfGod == false && _pickedUpFigure.fromLeftHoldingSlot == false)//Right Holding Slot
         {
             if (GameManager.Instance.rightHoldingSlot.isBought == 1 && GameManager.Instance.rightHoldingSlot.isOccupied == false)
             {
@@ -208,8 +203,6 @@ public class DropZone : MonoBehaviour
                 SpawnFigure.Instance.SpawnNext();
             }
         }
-        d = null;
-        tempObjRef = null;
         tempTile = null;
     }
 }
